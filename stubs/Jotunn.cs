@@ -1,0 +1,42 @@
+// Stand-in for the Jotunn library: its GUID, the network-compatibility attribute and the settings
+// manager's attributes. Syncing settings from a server is not rebuilt.
+using System;
+
+namespace Jotunn
+{
+    public class Main
+    {
+        public const string ModGuid = "Jotunn";
+    }
+}
+
+namespace Jotunn.Utils
+{
+    public enum CompatibilityLevel { EveryoneMustHaveMod }
+
+    public enum VersionStrictness { Minor }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class NetworkCompatibilityAttribute : Attribute
+    {
+        public NetworkCompatibilityAttribute(CompatibilityLevel level, VersionStrictness strictness)
+        {
+            Level = level;
+            Strictness = strictness;
+        }
+
+        public CompatibilityLevel Level { get; }
+        public VersionStrictness Strictness { get; }
+    }
+}
+
+namespace Jotunn.Configs
+{
+    // Read by the in-game settings manager, which the stand-ins do not have.
+    public class ConfigurationManagerAttributes
+    {
+        public bool? IsAdminOnly;
+        public int? Order;
+        public bool? IsAdvanced;
+    }
+}
