@@ -14,16 +14,14 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class)]
     public class BepInPlugin : Attribute
     {
-        public BepInPlugin(string GUID, string Name, string Version)
+        public BepInPlugin(string guid, string name, string version)
         {
-            this.GUID = GUID;
-            this.Name = Name;
-            this.Version = Version;
+            GUID = guid;
+            Name = name;
         }
 
         public string GUID { get; }
         public string Name { get; }
-        public string Version { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -31,14 +29,10 @@ namespace BepInEx
     {
         public enum DependencyFlags { HardDependency = 1 }
 
-        public BepInDependency(string DependencyGUID, DependencyFlags Flags)
+        // The loader starts a dependency first; the stand-in loads no other plug-in.
+        public BepInDependency(string dependencyGuid, DependencyFlags flags)
         {
-            this.DependencyGUID = DependencyGUID;
-            this.Flags = Flags;
         }
-
-        public string DependencyGUID { get; }
-        public DependencyFlags Flags { get; }
     }
 
     public abstract class BaseUnityPlugin : MonoBehaviour
@@ -117,13 +111,12 @@ namespace BepInEx.Configuration
 
     public class ConfigDescription
     {
+        // The text and the tags are for an in-game settings manager, which the stand-in does not have.
         public ConfigDescription(string description, AcceptableValueBase acceptableValues = null, params object[] tags)
         {
-            Description = description;
             AcceptableValues = acceptableValues;
         }
 
-        public string Description { get; }
         public AcceptableValueBase AcceptableValues { get; }
     }
 
@@ -134,19 +127,19 @@ namespace BepInEx.Configuration
 
     public class AcceptableValueRange<T> : AcceptableValueBase where T : IComparable
     {
+        private readonly T m_min;
+        private readonly T m_max;
+
         public AcceptableValueRange(T minValue, T maxValue)
         {
-            MinValue = minValue;
-            MaxValue = maxValue;
+            m_min = minValue;
+            m_max = maxValue;
         }
-
-        public T MinValue { get; }
-        public T MaxValue { get; }
 
         public override object Clamp(object value)
         {
-            if (MinValue.CompareTo(value) > 0) { return MinValue; }
-            return MaxValue.CompareTo(value) < 0 ? MaxValue : value;
+            if (m_min.CompareTo(value) > 0) { return m_min; }
+            return m_max.CompareTo(value) < 0 ? m_max : value;
         }
     }
 }
@@ -155,13 +148,13 @@ namespace BepInEx.Logging
 {
     public class ManualLogSource
     {
+        private readonly string m_sourceName;
+
         public ManualLogSource(string sourceName)
         {
-            SourceName = sourceName;
+            m_sourceName = sourceName;
         }
 
-        public string SourceName { get; }
-
-        public void LogInfo(object data) => Console.WriteLine($"[Info   :{SourceName}] {data}");
+        public void LogInfo(object data) => Console.WriteLine($"[Info   :{m_sourceName}] {data}");
     }
 }

@@ -19,14 +19,10 @@ namespace Jotunn.Utils
     [AttributeUsage(AttributeTargets.Class)]
     public class NetworkCompatibilityAttribute : Attribute
     {
+        // Jotunn checks it when a client joins a server, which the stand-ins do not have.
         public NetworkCompatibilityAttribute(CompatibilityLevel level, VersionStrictness strictness)
         {
-            Level = level;
-            Strictness = strictness;
         }
-
-        public CompatibilityLevel Level { get; }
-        public VersionStrictness Strictness { get; }
     }
 }
 
