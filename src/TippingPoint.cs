@@ -24,7 +24,7 @@ namespace TippingPoint
 
         private void CreateConfig()
         {
-            ConfigurationManagerAttributes adminOnly() => new ConfigurationManagerAttributes { IsAdminOnly = true };
+            ConfigurationManagerAttributes AdminOnly() => new ConfigurationManagerAttributes { IsAdminOnly = true };
             ConfigurationManagerAttributes Primary() => new ConfigurationManagerAttributes { IsAdminOnly = true, Order = 100 };
             ConfigurationManagerAttributes Advanced() => new ConfigurationManagerAttributes { IsAdminOnly = true, IsAdvanced = true };
 
@@ -32,9 +32,9 @@ namespace TippingPoint
             ConfigEntry<float> difficulty = Config.Bind("Difficulty", "Difficulty", 1.9f, new ConfigDescription(
                 "How hard creatures hit. Higher means every creature is pulled further toward what its biome expects of your armour - though never all the way, so the weak stay weaker than the strong. 1.5 is forgiving, 1.9 normal, 2.1 demanding. Going high is safe here: creatures are moved proportionally, so a large value lifts the whole biome rather than pushing its hardest hitters past the point where your shield still works.",
                 new AcceptableValueRange<float>(1f, 3f), Primary()));
-            ConfigEntry<bool> star = Config.Bind("Difficulty", "RemoveStarDamage", true, new ConfigDescription(
+            ConfigEntry<bool> removeStarDamage = Config.Bind("Difficulty", "RemoveStarDamage", true, new ConfigDescription(
                 "Stars no longer add damage. Vanilla gives +50% per star, which is what turns a starred creature into a one-shot once its hit passes twice your armour. Off restores vanilla star damage.",
-                null, adminOnly()));
+                null, AdminOnly()));
 
             // Nine slots so the index matches the tier number; slot 0 stays null.
             ConfigEntry<float>[] anchors = new ConfigEntry<float>[9];
@@ -58,10 +58,10 @@ namespace TippingPoint
                 new AcceptableValueRange<int>(0, 8), Advanced()));
 
             // Not admin-only, unlike the others, because it only affects local logging.
-            ConfigEntry<bool> log = Config.Bind("Debug", "LogScaling", false, new ConfigDescription(
+            ConfigEntry<bool> logScaling = Config.Bind("Debug", "LogScaling", false, new ConfigDescription(
                 "Write one line to the log the first time each creature type is scaled, saying its biome, its own damage and what it was scaled to."));
 
-            Tiers.Bind(difficulty, anchors, ocean, unknown, star, log, Logger);
+            Tiers.Bind(difficulty, anchors, ocean, unknown, removeStarDamage, logScaling, Logger);
         }
     }
 }
