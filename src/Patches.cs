@@ -36,8 +36,8 @@ namespace TippingPoint
         {
             // GetLevel is the star level here, not the biome tier; zero-star and one-star
             // creatures are skipped.
-            int tier = victim.GetLevel();
-            if (tier < 3) { return; }
+            int level = victim.GetLevel();
+            if (level < 3) { return; }
             if (!victim.IsStaggering()) { return; }
 
             // Halves the whole hit, not only its stagger, while the victim is already staggering.
