@@ -3,7 +3,6 @@ using BepInEx.Configuration;
 using HarmonyLib;
 using Jotunn.Configs;
 using Jotunn.Utils;
-using UnityEngine;
 
 namespace TippingPoint
 {
