@@ -39,11 +39,11 @@ namespace TippingPoint
             ConfigEntry<float>[] anchors = new ConfigEntry<float>[9];
             string[] biomeName = { null, "Meadows", "BlackForest", "Swamp", "Mountain", "Plains", "Mistlands", "AshLands", "DeepNorth" };
             // Default anchors per tier, in the same order as biomeName and Tiers.TierOf.
-            float[] vanilla = { 0f, 18f, 36f, 54f, 72f, 90f, 108f, 142f, 160f };
+            float[] defaultAnchors = { 0f, 18f, 36f, 54f, 72f, 90f, 108f, 142f, 160f };
 
             for (int i = 1; i <= 8; i++)
             {
-                anchors[i] = Config.Bind("Anchors", biomeName[i], vanilla[i], new ConfigDescription(
+                anchors[i] = Config.Bind("Anchors", biomeName[i], defaultAnchors[i], new ConfigDescription(
                     "Armour a prepared player is expected to have in " + biomeName[i] + ". Raise it to make that biome harder, lower it to make it easier. Change this to fix one biome, not to change overall difficulty.",
                     new AcceptableValueRange<float>(1f, 1000f), Advanced()));
             }
